@@ -185,6 +185,13 @@ namespace Evritra.XR.Core
 		void OnCursorPosition(float x, float y, float z);
 	}
 
+	/// <summary>
+	/// The base of the receivers that the gaze, controller and touch devices call.
+	/// </summary>
+	public interface IInputEvent
+	{
+	}
+
 	public interface IPointerMoveHandler : IEventSystemHandler
 	{
 		void OnPointerMove(PointerEventData eventData);

@@ -209,7 +209,7 @@ namespace Evritra.XR.Core
         {
             if (!Instance || Instance.Platforms == null)
             {
-                Debug.LogWarning($"[{nameof(PlatformSettings)}::{nameof(GetTargetPlatform)}] No Platform Settings available");
+                Debug.LogWarning($"[{nameof(PlatformSettings)}::{nameof(GetPlatformConfig)}] No Platform Settings available");
                 return;
             }
             
