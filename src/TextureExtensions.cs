@@ -174,6 +174,8 @@ namespace Evritra.XR.Core
 
       if (shortLen == 0 && longLen == 0) return;
 
+      texture.SetPixel(x0, y0, color);
+
       if (Mathf.Abs(x1 - x0) < Mathf.Abs(y1 - y0))
       {
         yLonger = 1;
@@ -201,8 +203,6 @@ namespace Evritra.XR.Core
       var decInc = 2 * longLen;
       var startVal = 2 * (longLen - shortLen);
       var err = decInc - shortLen;
-
-      texture.SetPixel(x0, y0, color);
 
       while (j != x1)
       {
