@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine.Android;
 using UnityEngine.SceneManagement;
 
@@ -62,10 +61,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object and puts the engine's state back to the editor's defaults.</summary>
+        /// <summary>Destroys every object, newest first, and puts the engine's state back to the editor's defaults.</summary>
         public static void Reset()
         {
-            foreach (var gameObject in GameObject.s_all.ToArray())
+            foreach (var gameObject in GameObject.s_all.AsEnumerable().Reverse().ToArray())
             {
                 DestroyNow(gameObject);
             }
@@ -106,7 +105,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                // As in Unity, the exception is logged and the frame goes on.
+                Console.WriteLine($"[Exception] {e.InnerException}");
             }
         }
 
