@@ -75,7 +75,7 @@ namespace Evritra.XR.Core
             NotifyCursor(cursor => cursor.OnCursorDwell(fill));
 
             var context = InteractionContext.Instance;
-            if (fill < 1f || _dwellClicked || !InteractionContext.AutoTriggerPointerEvent || context.DelayGazeTrigger)
+            if (fill < 1f || (_dwellClicked && !context.RepeatlyGaze) || !InteractionContext.AutoTriggerPointerEvent || context.DelayGazeTrigger)
             {
                 return;
             }
