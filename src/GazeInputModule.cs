@@ -115,6 +115,7 @@ namespace Evritra.XR.Core
         [Obfuscation(Exclude = true)]
         protected override void OnDisable()
         {
+            base.OnDisable();
             NotifyCursor(cursor => cursor.OnCursorDisabled());
         }
     }

@@ -1,5 +1,6 @@
 namespace Evritra.XR.Core
 {
+    using System.Reflection;
     using UnityEngine;
     using UnityEngine.EventSystems;
 
@@ -38,6 +39,18 @@ namespace Evritra.XR.Core
             }
             HandlePointerExitAndEnter(PointerData, target);
             return raycast;
+        }
+
+        /// <summary>
+        /// The pointer leaves its target when the module is turned off.
+        /// </summary>
+        [Obfuscation(Exclude = true)]
+        protected override void OnDisable()
+        {
+            if (_pointerData != null)
+            {
+                HandlePointerExitAndEnter(_pointerData, null);
+            }
         }
 
         /// <summary>

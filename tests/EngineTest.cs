@@ -47,6 +47,11 @@ namespace Evritra.XR.Core.Tests
             return context;
         }
 
+        protected static void AssertNear(Vector3 expected, Vector3 actual)
+        {
+            Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"Expected {expected}, got {actual}");
+        }
+
         /// <summary>The example's button with a Recorder beside it.</summary>
         protected static Recorder BuildButton()
         {
