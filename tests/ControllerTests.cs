@@ -71,6 +71,11 @@ namespace Evritra.XR.Core.Tests
             Assert.Equal(0f, ControllerInputModule.RaycastingPoint.y, 2);
             AssertNear(ControllerInputModule.RaycastingPoint, line.GetPosition(line.positionCount - 1));
             Assert.Equal(new[] { "enter", "exit", "enter" }, _button.Events);
+
+            new GameObject("Box", typeof(BoxCollider)).transform.position = new Vector3(0, -0.3f, 1.5f);
+            Engine.Frames(2);
+            Assert.Equal(1f, ControllerInputModule.RaycastingPoint.z, 3);
+            Assert.Equal("exit", _button.Events[3]);
         }
 
         [Fact]

@@ -49,10 +49,8 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
-        Log,
-        Exception
+        Log
     }
 
     public class Logger

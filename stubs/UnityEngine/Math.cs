@@ -167,7 +167,6 @@ namespace UnityEngine
             return MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
-        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
     }
 
     public struct Rect

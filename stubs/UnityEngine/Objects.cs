@@ -33,8 +33,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => name;
-
         public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, null, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>

@@ -7,8 +7,7 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGBA32,
-        RGB24,
-        ARGB32
+        RGB24
     }
 
     public class Texture : Object
@@ -129,9 +128,10 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public Material(Shader shader) { this.shader = shader ?? throw new ArgumentNullException(nameof(shader)); }
-
-        public Shader shader { get; }
+        public Material(Shader shader)
+        {
+            if (shader == null) throw new ArgumentNullException(nameof(shader));
+        }
 
         public void SetFloat(string name, float value) => _properties[name] = value;
 
