@@ -17,7 +17,8 @@ namespace Evritra.XR.Core
 
         public override void Process()
         {
-            var raycast = UpdatePointer();
+            // The ControllerRaycasters move the position to where the controller ray hits.
+            var raycast = UpdatePointer(PointerData.position);
             var target = raycast.gameObject;
             RaycastingPoint = target ? raycast.worldPosition : Vector3.zero;
 

@@ -24,8 +24,7 @@ namespace Evritra.XR.Core
         public override void Process()
         {
             var lastTarget = PointerData.pointerEnter;
-            PointerData.position = _cursorPosition;
-            var raycast = UpdatePointer();
+            var raycast = UpdatePointer(_cursorPosition);
             var target = raycast.gameObject;
 
             if (target != lastTarget)

@@ -21,12 +21,13 @@ namespace Evritra.XR.Core
         protected PointerEventData PointerData => _pointerData ?? (_pointerData = new PointerEventData(eventSystem));
 
         /// <summary>
-        /// Raycasts from PointerData.position, which a raycaster may move to its hit, and returns the
+        /// Raycasts from the screen position, which a raycaster may move to its hit, and returns the
         /// target's raycast; its gameObject is null when nothing is hit.
         /// </summary>
-        protected RaycastResult UpdatePointer()
+        protected RaycastResult UpdatePointer(Vector2 position)
         {
             var lastPosition = PointerData.position;
+            PointerData.position = position;
             eventSystem.RaycastAll(PointerData, m_RaycastResultCache);
             var raycast = m_RaycastResultCache.MaxOfDefault(RaycastComparer);
             m_RaycastResultCache.Clear();

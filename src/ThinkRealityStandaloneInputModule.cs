@@ -10,8 +10,7 @@ namespace Evritra.XR.Core
     {
         public override void Process()
         {
-            PointerData.position = Input.mousePosition;
-            var target = UpdatePointer().gameObject;
+            var target = UpdatePointer(Input.mousePosition).gameObject;
 
             if (Input.GetMouseButtonDown(0))
             {

@@ -126,7 +126,7 @@ namespace Evritra.XR.Core.Tests
             Assert.True(controllerRaycaster.enabled);
             Assert.False(raycaster.enabled);
             Assert.True(context.ControllerObj.activeSelf);
-            Assert.Empty(Modules<BaseInputModule>().Where(m => m.enabled));
+            Assert.DoesNotContain(Modules<BaseInputModule>(), m => m.enabled);
 
             context.SwitchInputType(InputModuleType.MouseInput);
             Assert.True(raycaster.enabled);

@@ -7,7 +7,7 @@ namespace Evritra.XR.Core.Tests
     public class MouseAndHeadTests : EngineTest
     {
         [Fact]
-        public void MouseClicksTheButtonAndLeavesIt()
+        public void MouseMovesOverTheButtonClicksItAndLeavesIt()
         {
             var button = BuildButton();
             var context = ExampleScene.BuildContext(Desktop);
@@ -16,6 +16,8 @@ namespace Evritra.XR.Core.Tests
             context.SetActive(true);
 
             Input.mousePosition = new Vector3(960, 540, 0);
+            Engine.Frame();
+            Input.mousePosition = new Vector3(970, 545, 0);
             Input.MouseButtonsDown.Add(0);
             Engine.Frame();
             Input.MouseButtonsUp.Add(0);
@@ -23,7 +25,7 @@ namespace Evritra.XR.Core.Tests
             Input.mousePosition = new Vector3(10, 10, 0);
             Engine.Frame();
 
-            Assert.Equal(new[] { "enter", "click", "exit" }, button.Events);
+            Assert.Equal(new[] { "enter", "move", "click", "exit" }, button.Events);
         }
 
         [Fact]

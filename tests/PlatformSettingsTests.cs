@@ -120,7 +120,7 @@ namespace Evritra.XR.Core.Tests
             Assert.False(waiting.IsCompleted);
             Permission.Grant("CAMERA");
             Assert.True(await waiting);
-            Assert.True(PermissionHelper.GetPermission("CAMERA", 0f).Result);
+            Assert.True(await PermissionHelper.GetPermission("CAMERA", 0f));
         }
     }
 }
