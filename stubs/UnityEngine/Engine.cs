@@ -81,12 +81,13 @@ namespace UnityEngine
             RenderTexture.active = null;
         }
 
-        private static MonoBehaviour[] ActiveBehaviours() =>
-            GameObject.s_all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<MonoBehaviour>()).ToArray();
+        /// <summary>The scripts of this moment, each checked for being active and enabled as it is reached.</summary>
+        private static IEnumerable<MonoBehaviour> ActiveBehaviours() =>
+            GameObject.s_all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<MonoBehaviour>()).ToArray().Where(b => b.isActiveAndEnabled);
 
         private static void Send(Component component, string message, params object[] args)
         {
-            if (!(component is MonoBehaviour) || component._destroyed || (component is Behaviour b && !b.isActiveAndEnabled && message != "Awake" && message != "OnDisable" && message != "OnDestroy"))
+            if (!(component is MonoBehaviour) || component._destroyed)
             {
                 return;
             }
@@ -231,8 +232,7 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map);
             }
             clone.name = source.name + "(Clone)";
-            clone.transform._parent = parent;
-            parent?._children.Add(clone.transform);
+            clone.transform.SetParent(parent, false);
             if (position.HasValue)
             {
                 clone.transform.position = position.Value;
@@ -264,8 +264,7 @@ namespace UnityEngine
             foreach (var child in source.transform._children)
             {
                 var childClone = CloneTree(child.gameObject, map);
-                childClone.transform._parent = transform;
-                transform._children.Add(childClone.transform);
+                childClone.transform.SetParent(transform, false);
             }
             return clone;
         }

@@ -35,6 +35,8 @@ namespace UnityEngine
             return block;
         }
 
+        public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
+
         internal void Fill<T>(T[] colors, Converter<T, Color> convert)
         {
             if (colors.Length != _pixels.Length)
@@ -71,8 +73,6 @@ namespace UnityEngine
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel = 0) => Block(x, y, blockWidth, blockHeight);
 
         public void SetPixels(Color[] colors, int miplevel = 0) => Fill(colors, c => c);
-
-        public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
 
         public void SetPixels32(Color32[] colors) => Fill(colors, c => c);
 
@@ -115,8 +115,6 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) => Block(x, y, blockWidth, blockHeight);
-
-        public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
     }
 
     public class Shader : Object
