@@ -1,4 +1,4 @@
-// Pixels equal to _OldColor (to within one 8-bit step) become _NewColor; the others stay.
+// Pixels equal to _OldColor (to within half an 8-bit step) become _NewColor; the others stay.
 Shader "Evritra/XR/ReplaceColor"
 {
     Properties

@@ -121,7 +121,7 @@ namespace Evritra.XR.Core
         [Obfuscation(Exclude = true, Feature = "renaming")]
         public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
         {
-            return _data?.GetEnumerator() ?? default;
+            return (_data ?? new Dictionary<TKey, TValue>()).GetEnumerator();
         }
 
         /// <returns>Object enumerator for inner data or empty if no set</returns>

@@ -122,6 +122,10 @@ namespace Evritra.XR.Core.Tests
         public void SerializableDictionaryEdgeCases()
         {
             var empty = new SerializableDictionary<string, int>();
+            int items = 0;
+            foreach (var pair in empty)
+                items++;
+            Assert.Equal(0, items);
             ((ISerializationCallbackReceiver)empty).OnBeforeSerialize();
             ((ISerializationCallbackReceiver)empty).OnAfterDeserialize();
             Assert.Empty(empty);
