@@ -15,16 +15,21 @@ namespace UnityEngine
     public static class RectTransformUtility
     {
         /// <summary>Whether the camera's ray through the screen point crosses the rectangle.</summary>
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
+            RayHitsRectangle(rect, cam.ScreenPointToRay(screenPoint), out _);
+
+        /// <summary>Whether the ray crosses the rectangle, and how far along the ray it does.</summary>
+        internal static bool RayHitsRectangle(RectTransform rect, Ray ray, out float distance)
         {
-            var ray = cam.ScreenPointToRay(screenPoint);
             var normal = rect.forward;
             var facing = Vector3.Dot(normal, ray.direction);
+            distance = 0;
             if (Mathf.Abs(facing) < 1e-6f)
             {
                 return false;
             }
-            var local = rect.InverseTransformPoint(ray.GetPoint(Vector3.Dot(normal, rect.position - ray.origin) / facing));
+            distance = Vector3.Dot(normal, rect.position - ray.origin) / facing;
+            var local = rect.InverseTransformPoint(ray.GetPoint(distance));
             return Mathf.Abs(local.x) <= rect.sizeDelta.x * 0.5f && Mathf.Abs(local.y) <= rect.sizeDelta.y * 0.5f;
         }
     }
@@ -78,12 +83,10 @@ namespace UnityEngine.UI
             var ray = camera.ScreenPointToRay(eventData.position);
             foreach (var graphic in GraphicRegistry.GetGraphicsForCanvas(canvas))
             {
-                if (!graphic.raycastTarget || !RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, eventData.position, camera) || !graphic.Raycast(eventData.position, camera))
+                if (!graphic.raycastTarget || !RectTransformUtility.RayHitsRectangle(graphic.rectTransform, ray, out var distance) || !graphic.Raycast(eventData.position, camera))
                 {
                     continue;
                 }
-                var forward = graphic.transform.forward;
-                var distance = Vector3.Dot(forward, graphic.transform.position - ray.origin) / Vector3.Dot(forward, ray.direction);
                 resultAppendList.Add(new RaycastResult
                 {
                     gameObject = graphic.gameObject,
