@@ -65,7 +65,7 @@ namespace Evritra.XR.Core
       // Children are reparented before the placeholder is destroyed, because DestroyImmediate
       // would take any child still under it down too.
       ReparentChildren(_cameraChildren, InteractionContext.MainCameraTransform);
-      ReparentChildren(_cameraRigChildren, _instance.transform.parent);
+      ReparentChildren(_cameraRigChildren, _instance.transform);
 
       DestroyImmediate(gameObject);
 

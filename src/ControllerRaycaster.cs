@@ -183,8 +183,7 @@ namespace Evritra.XR.Core
                     worldPosition = hitWorldPosition,
                     depth = (int)hit.distance
                 };
-                s_RaycastResults.Add(item);
-                resultList.AddRange(s_RaycastResults);
+                resultList.Add(item);
             }
         }
 

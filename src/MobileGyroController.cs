@@ -13,7 +13,7 @@ namespace Evritra.XR.Core
         private bool _recenter = false;
         private Quaternion _startRotation;
 
-        private Quaternion _transformedQuaternion;
+        private Quaternion _transformedQuaternion = Quaternion.identity;
 
         private bool GyroEnabled(Vector3 rotation)
         {

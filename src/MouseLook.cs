@@ -42,8 +42,10 @@ namespace Evritra.XR.Core
 
             _cameraRotation = Camera.main.transform.rotation;
             // Upward mouse movement gives positive Mouse Y, so it is negated to pitch up. Adding
-            // Euler angles works because roll stays zero.
+            // Euler angles works because roll stays zero, which holds while pitch is kept within
+            // straight up and straight down.
             _tempVec3 = _cameraRotation.eulerAngles + Quaternion.Euler(-_verticalMovement, _horizonMovement, 0).eulerAngles;
+            _tempVec3.x = Mathf.Clamp(Mathf.DeltaAngle(0, _tempVec3.x), -90, 90);
 
             Camera.main.transform.rotation = Quaternion.Euler(_tempVec3.x, _tempVec3.y, _tempVec3.z);
         }

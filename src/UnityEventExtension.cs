@@ -1,3 +1,4 @@
+using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -9,12 +10,12 @@ namespace Evritra.XR.Core
   /// </summary>
   public class UnityEventExtension
   {
-    public class UnityEvent1 : UnityEvent<int> { }
-    public class UnityEvent2 : UnityEvent<float[]> { }
-    public class UnityEvent3 : UnityEvent<int, bool> { }
-    public class UnityEvent4 : UnityEvent<float, float> { }
-    public class UnityEvent5 : UnityEvent<float, float, int> { }
-    public class HandleRaycastResultEvent : UnityEvent<RaycastResult> { }
+    [Serializable] public class UnityEvent1 : UnityEvent<int> { }
+    [Serializable] public class UnityEvent2 : UnityEvent<float[]> { }
+    [Serializable] public class UnityEvent3 : UnityEvent<int, bool> { }
+    [Serializable] public class UnityEvent4 : UnityEvent<float, float> { }
+    [Serializable] public class UnityEvent5 : UnityEvent<float, float, int> { }
+    [Serializable] public class HandleRaycastResultEvent : UnityEvent<RaycastResult> { }
   }
 
 }

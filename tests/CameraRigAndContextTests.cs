@@ -59,7 +59,7 @@ namespace Evritra.XR.Core.Tests
             var clone = InteractionContext.MainCameraTransform.Find("Reticle");
             Assert.NotSame(cameraChild, clone);
             Assert.Equal(new Vector3(0, 0, 2), clone.localPosition);
-            Assert.NotNull(parent.transform.Find("Light"));
+            Assert.NotNull(rig.Find("Light"));
             Assert.NotNull(context.transform.Find("CustomRig"));
         }
 

@@ -38,6 +38,13 @@ namespace Evritra.XR.Core.Tests
 
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
             AssertNear(new Vector3(356, 10, 0), InteractionContext.MainCameraTransform.rotation.eulerAngles);
+
+            for (var i = 0; i < 3; i++)
+            {
+                Input.Axes["Mouse Y"] = 20;
+                Engine.Frame();
+            }
+            AssertNear(new Vector3(270, 10, 0), InteractionContext.MainCameraTransform.rotation.eulerAngles);
         }
 
         [Fact]

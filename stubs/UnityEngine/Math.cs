@@ -202,5 +202,13 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Tan(float radians) => MathF.Tan(radians);
+
+        /// <summary>The shortest turn from current to target, in -180..180 degrees.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            var delta = (target - current) % 360f;
+            delta = delta < 0 ? delta + 360f : delta;
+            return delta > 180f ? delta - 360f : delta;
+        }
     }
 }
