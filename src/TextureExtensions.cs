@@ -21,7 +21,7 @@ namespace Evritra.XR.Core
       }
 
       // The active RenderTexture is saved and restored so that callers do not see it change, and
-      // the temporary texture is released afterwards.
+      // the temporary texture and the material are released afterwards.
       var currentActiveRT = RenderTexture.active;
 
       var outputTemp = RenderTexture.GetTemporary(texture.width, texture.height, 0);
@@ -37,6 +37,7 @@ namespace Evritra.XR.Core
 
       RenderTexture.active = currentActiveRT;
       RenderTexture.ReleaseTemporary(outputTemp);
+      Object.Destroy(mat);
 
       return outputTexture;
     }
@@ -284,6 +285,7 @@ namespace Evritra.XR.Core
 
       RenderTexture.active = currentActiveRT;
       RenderTexture.ReleaseTemporary(outputTemp);
+      Object.Destroy(mat);
 
       return outputTexture;
     }
@@ -316,6 +318,7 @@ namespace Evritra.XR.Core
 
       RenderTexture.active = currentActiveRT;
       RenderTexture.ReleaseTemporary(outputTemp);
+      Object.Destroy(mat);
 
       return outputTexture;
     }

@@ -103,6 +103,8 @@ namespace Evritra.XR.Core.Tests
             Assert.Same(source, replaced);
             Assert.Equal(source.GetPixel(3, 1), mirrored.GetPixel(3, 1));
             Assert.Same(active, RenderTexture.active);
+            Engine.Frame();
+            Assert.Empty(Resources.FindObjectsOfTypeAll<Material>());
         }
     }
 }

@@ -71,6 +71,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_destroyQueue.Clear();
             Resources.s_assets.Clear();
+            Material.s_all.Clear();
             Time.Reset();
             Input.Reset();
             Application.Reset();

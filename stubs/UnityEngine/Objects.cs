@@ -217,7 +217,8 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => s_assets.TryGetValue(path, out var asset) ? asset as T : null;
 
-        /// <summary>Components of type T on every GameObject, inactive ones included.</summary>
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => GameObject.s_all.SelectMany(go => go.GetComponents<T>()).ToArray();
+        /// <summary>Components of type T on every GameObject, inactive ones included, and materials not destroyed.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object =>
+            GameObject.s_all.SelectMany(go => go.GetComponents<T>()).Concat(Material.s_all.Where(m => m).OfType<T>()).ToArray();
     }
 }

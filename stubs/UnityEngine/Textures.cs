@@ -124,11 +124,13 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        internal static readonly List<Material> s_all = new List<Material>();
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
         public Material(Shader shader)
         {
             if (shader == null) throw new ArgumentNullException(nameof(shader));
+            s_all.Add(this);
         }
 
         public void SetFloat(string name, float value) => _properties[name] = value;
