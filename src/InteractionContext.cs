@@ -598,7 +598,7 @@ namespace Evritra.XR.Core
         private void ActivateRaycaster(InputModuleType type)
         {
             //DontDestroyOnLoad object will persist when changing scene,but their CACHED references to raycaster will become missing.
-            _raycasterArray = Resources.FindObjectsOfTypeAll<BaseRaycaster>();
+            _raycasterArray = FindObjectsOfType<BaseRaycaster>(true);
 
             switch (type)
             {

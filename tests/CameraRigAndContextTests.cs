@@ -117,6 +117,9 @@ namespace Evritra.XR.Core.Tests
         public void SwitchInputTypeEnablesThatModesRaycasters()
         {
             var raycaster = ExampleScene.BuildCanvas().GetComponentInParent<GraphicRaycaster>();
+            var prefab = ExampleScene.BuildCanvas().GetComponentInParent<GraphicRaycaster>();
+            prefab.gameObject.SetActive(false);
+            Resources.Register("Prefabs/Canvas", prefab.gameObject);
             var context = StartContext().GetComponent<InteractionContext>();
             var changes = new List<int>();
             context.InputModuleTypeChanged.AddListener(changes.Add);
@@ -127,6 +130,8 @@ namespace Evritra.XR.Core.Tests
             Assert.False(raycaster.enabled);
             Assert.True(context.ControllerObj.activeSelf);
             Assert.DoesNotContain(Modules<BaseInputModule>(), m => m.enabled);
+            Assert.True(prefab.enabled);
+            Assert.Null(prefab.GetComponent<ControllerRaycaster>());
 
             context.SwitchInputType(InputModuleType.MouseInput);
             Assert.True(raycaster.enabled);

@@ -47,9 +47,11 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        /// <summary>Components of type T on active GameObjects.</summary>
-        public static T[] FindObjectsOfType<T>() where T : Object =>
-            GameObject.s_all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+
+        /// <summary>Components of type T on active GameObjects, or with includeInactive on every GameObject but assets.</summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
+            GameObject.s_all.Where(go => includeInactive ? !go.isAsset : go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -57,6 +59,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_all = new List<GameObject>();
         internal readonly List<Component> _components = new List<Component>();
         private bool _activeSelf = true;
+        internal bool _asset;
         public int layer;
         public string tag = "Untagged";
 
@@ -76,6 +79,9 @@ namespace UnityEngine
         public Transform transform => (Transform)_components[0];
 
         public bool activeSelf => _activeSelf;
+
+        /// <summary>A registered asset or a child of one, which no scene holds.</summary>
+        internal bool isAsset => _asset || (transform._parent != null && transform._parent.gameObject.isAsset);
 
         public bool activeInHierarchy => _activeSelf && !_destroyed && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
 
@@ -213,7 +219,14 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
         /// <summary>For the host: makes an asset loadable under the path.</summary>
-        public static void Register(string path, Object asset) => s_assets[path] = asset;
+        public static void Register(string path, Object asset)
+        {
+            s_assets[path] = asset;
+            if (asset is GameObject gameObject)
+            {
+                gameObject._asset = true;
+            }
+        }
 
         public static T Load<T>(string path) where T : Object => s_assets.TryGetValue(path, out var asset) ? asset as T : null;
 
