@@ -109,7 +109,7 @@ namespace UnityEngine
             }
         }
 
-        private static float Wrap(float degrees)
+        internal static float Wrap(float degrees)
         {
             degrees %= 360f;
             return degrees < 0 ? degrees + 360f : degrees;
@@ -206,8 +206,7 @@ namespace UnityEngine
         /// <summary>The shortest turn from current to target, in -180..180 degrees.</summary>
         public static float DeltaAngle(float current, float target)
         {
-            var delta = (target - current) % 360f;
-            delta = delta < 0 ? delta + 360f : delta;
+            var delta = Quaternion.Wrap(target - current);
             return delta > 180f ? delta - 360f : delta;
         }
     }

@@ -59,7 +59,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_all = new List<GameObject>();
         internal readonly List<Component> _components = new List<Component>();
         private bool _activeSelf = true;
-        internal bool _asset;
         public int layer;
         public string tag = "Untagged";
 
@@ -81,7 +80,7 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
 
         /// <summary>A registered asset or a child of one, which no scene holds.</summary>
-        internal bool isAsset => _asset || (transform._parent != null && transform._parent.gameObject.isAsset);
+        internal bool isAsset => Resources.s_assets.ContainsValue(this) || (transform._parent != null && transform._parent.gameObject.isAsset);
 
         public bool activeInHierarchy => _activeSelf && !_destroyed && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
 
@@ -219,14 +218,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
         /// <summary>For the host: makes an asset loadable under the path.</summary>
-        public static void Register(string path, Object asset)
-        {
-            s_assets[path] = asset;
-            if (asset is GameObject gameObject)
-            {
-                gameObject._asset = true;
-            }
-        }
+        public static void Register(string path, Object asset) => s_assets[path] = asset;
 
         public static T Load<T>(string path) where T : Object => s_assets.TryGetValue(path, out var asset) ? asset as T : null;
 
