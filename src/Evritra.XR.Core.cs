@@ -36,7 +36,7 @@ namespace Evritra.XR.Core
 		/// </summary>
 		public static async Task<bool> WhileAsync(Func<bool> predicate)
 		{
-			while(predicate()) { await Task.Delay(TimeSpan.FromMilliseconds(TIME_SPAN)); }
+			while(predicate()) { await Task.Delay(NextFrame); }
 			return true;
 		}
 	}

@@ -401,9 +401,9 @@ namespace Evritra.XR.Core
                 {
                     _controllerConnectedChange = true;
 
-                    // The value 107 is the only connection state treated as connected; every other
-                    // value counts as disconnected.
-                    ControllerConnected = (conState == 107);
+                    // STATE_ON_DEVICE_READY is the only connection state treated as connected; every
+                    // other value counts as disconnected.
+                    ControllerConnected = (conState == (int)ControllerConnectionState.STATE_ON_DEVICE_READY);
 
                     if (EnableDebug)
                     {

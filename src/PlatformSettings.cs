@@ -17,8 +17,8 @@ namespace Evritra.XR.Core
     public class PlatformSettings : Singleton<PlatformSettings>
     {
         /// <summary>
-        /// These fallbacks apply only while Platform is unresolved. Their values match the field
-        /// initialisers in PlatformConfig.
+        /// These fallbacks apply only while Platform is unresolved. PlatformConfig's fields start
+        /// from the same values.
         /// </summary>
         private const TargetPlatform DefaultPlatform = TargetPlatform.Desktop;
         private const InteractionType DefaultInteractionType = InteractionType.Gaze;
@@ -81,13 +81,13 @@ namespace Evritra.XR.Core
             public InteractionType InteractionType;
 
             [Header("UI"), Tooltip("UI canvas scale value for current platform.")]
-            public float Scale = 1f;
+            public float Scale = DefaultScale;
 
             [Tooltip("UI canvas position Z value for current platform.")]
-            public float PositionZ = 2.5f;
+            public float PositionZ = DefaultPosZ;
 
             [Tooltip("Deprecated, would be removed in next release.")]
-            public float ReticleZ = 2.49f;
+            public float ReticleZ = DefaultReticlePosZ;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Evritra.XR.Core.Tests
         private InteractionContext _context;
         private ControllerInput _device;
 
-        /// <summary>An A3 on Android with the glasses on and the controller connected (state 107).</summary>
+        /// <summary>An A3 on Android with the glasses on and the controller connected (STATE_ON_DEVICE_READY).</summary>
         private ControllerModel ConnectController()
         {
             Application.platform = RuntimePlatform.Android;
@@ -20,7 +20,7 @@ namespace Evritra.XR.Core.Tests
             _button = BuildButton();
             _context = StartContext(ExampleScene.Platform(TargetPlatform.ThinkRealityA3, InteractionType.Gaze, "A3")).GetComponent<InteractionContext>();
             _device = _context.GetComponent<ControllerInput>();
-            _device.OnConnectionStateChanged(107);
+            _device.OnConnectionStateChanged((int)ControllerConnectionState.STATE_ON_DEVICE_READY);
             Engine.Frames(3);
             return ControllerModel.Instance;
         }
