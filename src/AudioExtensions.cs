@@ -26,8 +26,7 @@ namespace Evritra.XR.Core
       return val / param.Length;
     }
     /// <summary>
-    /// Despite its variable name, this finds the smallest sample and returns at least threshold.
-    /// NaN also yields threshold.
+    /// Finds the smallest sample and returns at least threshold. NaN also yields threshold.
     /// </summary>
     public static float MinimumVolume(float[] param, float threshold)
     {
@@ -40,21 +39,21 @@ namespace Evritra.XR.Core
         return param[0];
       }
 
-      var loudest = param[0];
+      var quietest = param[0];
       foreach (float val in param)
       {
-        if (val < loudest)
+        if (val < quietest)
         {
-          loudest = val;
+          quietest = val;
         }
       }
 
-      if (!(loudest > threshold))
+      if (!(quietest > threshold))
       {
         return threshold;
       }
 
-      return loudest;
+      return quietest;
     }
   }
 

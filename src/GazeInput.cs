@@ -11,8 +11,8 @@ namespace Evritra.XR.Core
         /// Captured once when the field is initialised, so a later change of screen size does not
         /// move the fallback point. Half of a 1920x1080 screen gives (960, 540).
         /// </summary>
-        private float _viewportWidth = Screen.width * 0.5F;
-        private float _viewportHeight = Screen.height * 0.5F;
+        private float _halfScreenWidth = Screen.width * 0.5F;
+        private float _halfScreenHeight = Screen.height * 0.5F;
         private Vector2 _screenCenter;
         private bool _initializeDone = false;
         private bool _holoLens2Device;
@@ -32,7 +32,7 @@ namespace Evritra.XR.Core
                 return;
             }
 
-            _screenCenter = new Vector2(_viewportWidth, _viewportHeight);
+            _screenCenter = new Vector2(_halfScreenWidth, _halfScreenHeight);
 
             var gazeInputModule = FindObjectOfType<GazeInputModule>();
             // Without a GazeInputModule there is nothing to send cursor positions to, so

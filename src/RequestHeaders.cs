@@ -10,29 +10,29 @@ namespace Evritra.XR.Core
     {
         public string Accept
         {
-            get => ReturnResults("Accept");
+            get => GetHeader("Accept");
             set => this["Accept"] = value;
         }
 
         public string Authorization
         {
-            get => ReturnResults("Authorization");
+            get => GetHeader("Authorization");
             set => this["Authorization"] = value;
         }
 
         public string ContentType
         {
-            get => ReturnResults("ContentType");
+            get => GetHeader("ContentType");
             set => this["ContentType"] = value;
         }
 
         public string XHttpMethod
         {
-            get => ReturnResults("XHttpMethod");
+            get => GetHeader("XHttpMethod");
             set => this["XHttpMethod"] = value;
         }
 
-        private string ReturnResults(string name)
+        private string GetHeader(string name)
         {
             // Missing headers read as an empty string instead of throwing.
             return ContainsKey(name) ? this[name] : string.Empty;

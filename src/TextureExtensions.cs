@@ -169,11 +169,11 @@ namespace Evritra.XR.Core
     private static void _drawLine(this Texture2D texture, int x0, int y0, int x1, int y1, Color color)
     {
       var yLonger = 0;
-      var incrementVal = 0;
-      var shortLen = Mathf.Abs(x1 - x0);
-      var longLen = Mathf.Abs(y1 - y0);
+      var yStep = 0;
+      var dx = Mathf.Abs(x1 - x0);
+      var dy = Mathf.Abs(y1 - y0);
 
-      if (shortLen == 0 && longLen == 0) return;
+      if (dx == 0 && dy == 0) return;
 
       texture.SetPixel(x0, y0, color);
 
@@ -182,42 +182,42 @@ namespace Evritra.XR.Core
         yLonger = 1;
         Swap(ref x0, ref y0);
         Swap(ref x1, ref y1);
-        Swap(ref shortLen, ref longLen);
+        Swap(ref dx, ref dy);
       }
 
-      var endVal = x1 - x0 > 0 ? 1 : -1;
+      var xStep = x1 - x0 > 0 ? 1 : -1;
 
       if (y1 - y0 > 0)
       {
-        incrementVal = 1;
+        yStep = 1;
       }
       else
       {
-        incrementVal = -1;
+        yStep = -1;
       }
 
       var j = x0;
       var i = y0;
 
-      // This uses integer error terms: err starts at 2*long - short. A negative err keeps the
+      // This uses integer error terms: err starts at 2*dy - dx. A negative err keeps the
       // minor axis in place, and otherwise the minor axis steps.
-      var decInc = 2 * longLen;
-      var startVal = 2 * (longLen - shortLen);
-      var err = decInc - shortLen;
+      var errKeepStep = 2 * dy;
+      var errMoveStep = 2 * (dy - dx);
+      var err = errKeepStep - dx;
 
       while (j != x1)
       {
         if (err < 0)
         {
-          err += decInc;
+          err += errKeepStep;
         }
         else
         {
-          i += incrementVal;
-          err += startVal;
+          i += yStep;
+          err += errMoveStep;
         }
 
-        j += endVal;
+        j += xStep;
 
 
         if (yLonger == 1)
