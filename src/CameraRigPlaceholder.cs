@@ -37,8 +37,7 @@ namespace Evritra.XR.Core
         return false;
       }
 
-      var position = _transform.position;
-      _instance = Object.Instantiate(prefab, position, _transform.rotation, _transform.parent);
+      _instance = Object.Instantiate(prefab, _transform.position, _transform.rotation, _transform.parent);
       _instance.name = prefab.name;
 
       return true;

@@ -124,7 +124,7 @@ namespace Evritra.XR.Core
       }
       // Hue is converted from degrees to 0..1.
       hsb.x *= 1.0f / 360f;
-      hsb.y = (dif / max) * 1f;
+      hsb.y = dif / max;
       hsb.z = max;
       return hsb;
     }

@@ -17,7 +17,7 @@ namespace Evritra.XR.Core
     public Vector3 _startPos = Vector3.zero;
     [System.NonSerialized]
     public bool RecenterControllerRayDirection = false;
-    public Vector3 ControllerRaycastPosition { get; private set; } = Vector2.zero;
+    public Vector3 ControllerRaycastPosition { get; private set; } = Vector3.zero;
     private Quaternion _oriQuat = new Quaternion(0, 0, 0, 0);
     private Quaternion _finalQuaternion = new Quaternion(0, 0, 0, 0);
     private Quaternion _firstQuaternion = new Quaternion(0, 0, 0, 0);
@@ -209,8 +209,7 @@ namespace Evritra.XR.Core
 
       CheckResetFirstPose(_oriQuat);
 
-      Quaternion finalQuaternion;
-      finalQuaternion = Quaternion.Inverse(_firstQuaternion) * _oriQuat;
+      var finalQuaternion = Quaternion.Inverse(_firstQuaternion) * _oriQuat;
       // Pitch and yaw are negated relative to the first pose, which flips the device's handedness
       // into Unity's frame.
       _finalQuaternion = Quaternion.Euler(-finalQuaternion.eulerAngles.x, -finalQuaternion.eulerAngles.y, finalQuaternion.eulerAngles.z);

@@ -94,7 +94,7 @@ namespace Evritra.XR.Core
 
             if (nearestRaycastResult.HasValue)
             {
-                eventData.position = (Vector2)nearestRaycastResult.Value.screenPosition;
+                eventData.position = nearestRaycastResult.Value.screenPosition;
                 // Delta is measured against the previous nearest hit. The first hit is measured
                 // from zero. Frames with no hit leave the position and the stored last position
                 // untouched.

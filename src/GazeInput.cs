@@ -65,8 +65,7 @@ namespace Evritra.XR.Core
                 {
                     // A point one unit ahead of the camera projects to where the head is looking;
                     // its z (depth) is dropped when it becomes a Vector2.
-                    var screenPos = _gazeScreenPositionCamera.WorldToScreenPoint(_gazeScreenPositionCamera.transform.position + _gazeScreenPositionCamera.transform.forward);
-                    return screenPos;
+                    return _gazeScreenPositionCamera.WorldToScreenPoint(_gazeScreenPositionCamera.transform.position + _gazeScreenPositionCamera.transform.forward);
                 }
             }
 

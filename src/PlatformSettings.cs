@@ -74,7 +74,7 @@ namespace Evritra.XR.Core
             [Header("Platform Matching"), Tooltip("Device model could be matched by full text or regular expression.")]
             public string[] DeviceModel;
 
-            [Tooltip("Set camera rig name."), Header("Camera Rig"), ]
+            [Tooltip("Set camera rig name."), Header("Camera Rig")]
             public string CameraRigName;
 
             [Tooltip("Select interaction type for current platform.")]

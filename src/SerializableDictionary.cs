@@ -212,7 +212,7 @@ namespace Evritra.XR.Core
                         _keys[i] = Activator.CreateInstance<TKey>();
                 }
 
-                // Actually using m_Data instead of Data to not allocate just to clear
+                // Actually using _data instead of Data to not allocate just to clear
                 _data[_keys[i]] = i < _values.Length ? _values[i] : default;
             }
 
